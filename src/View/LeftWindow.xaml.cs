@@ -1,0 +1,26 @@
+using System.Windows.Input;
+
+namespace HandyTool.View
+{
+    /// <summary>
+    /// LeftWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class LeftWindow
+    {
+        public LeftWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void Window_MouseEnter(object sender, MouseEventArgs e)
+        {
+            var mainWindow = MainWindow.This;
+            this.Hide();
+            // Shifted 3 right of the strip's Left (-5), so the restored window sits at -2, not
+            // past the hide threshold.
+            mainWindow.Left = this.Left + 3;
+            mainWindow.Top = this.Top;
+            mainWindow.Show();
+        }
+    }
+}
