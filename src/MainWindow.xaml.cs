@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CommonServiceLocator;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using HandyTool.Helper;
 using HandyTool.View;
 using HandyTool.ViewModel;

@@ -16,8 +16,8 @@ namespace HandyTool.View
         {
             var mainWindow = MainWindow.This;
             this.Hide();
-            // Shifted 3 right of the strip's Left (-5), so the restored window sits at -2, not
-            // past the hide threshold.
+            // Shifted 3 right of the strip's Left (-5), so the restored window sits at -2, still
+            // on the hide threshold, and docks again when the mouse leaves it.
             mainWindow.Left = this.Left + 3;
             mainWindow.Top = this.Top;
             mainWindow.Show();

@@ -16,8 +16,8 @@ namespace HandyTool.View
         {
             var mainWindow = MainWindow.This;
             this.Hide();
-            // Offset 57 left of the strip; the right edge stays beyond the threshold only if the
-            // width exceeds 57.
+            // Offset 57 left of the strip, which stands 12 inside the edge; the right edge stays
+            // beyond the threshold only if the width is at least 71.
             mainWindow.Left = this.Left - 57;
             mainWindow.Top = this.Top;
             mainWindow.Show();

@@ -1,3 +1,4 @@
+using HandyTool.Model;
 using HandyTool.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -106,6 +107,28 @@ namespace HandyTool.View
                 this.BtnMax.Visibility = Visibility.Collapsed;
                 this.WindowState = WindowState.Maximized;
 
+            }
+        }
+
+        /// <summary>
+        /// 双击找到的程序，插入到使用列表的顶部
+        /// </summary>
+        private void SearchAppItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (this.DataContext is SettingVm settingVm && ((ListBoxItem)sender).DataContext is QuickAppMeta appMeta)
+            {
+                settingVm.UseAppList.Insert(0, appMeta);
+            }
+        }
+
+        /// <summary>
+        /// 双击使用的程序，从使用列表移出
+        /// </summary>
+        private void UseAppItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (this.DataContext is SettingVm settingVm && ((ListBoxItem)sender).DataContext is QuickAppMeta appMeta)
+            {
+                settingVm.UseAppList.Remove(appMeta);
             }
         }
     }
