@@ -1,5 +1,3 @@
-using System;
-using System.Collections.ObjectModel;
 using System.IO;
 using HandyTool.Model;
 using HandyTool.ViewModel;
