@@ -36,7 +36,7 @@ namespace Notifications.Wpf
 
         private static void ShowToast(object content)
         {
-            var notification = content as NotificationContent ?? new NotificationContent { Message = content?.ToString() };
+            var notification = (NotificationContent)content;
             var panel = new StackPanel { Margin = new Thickness(12) };
             panel.Children.Add(new TextBlock { Text = notification.Title, FontWeight = FontWeights.Bold, Foreground = Brushes.White });
             panel.Children.Add(new TextBlock { Text = notification.Message, TextWrapping = TextWrapping.Wrap, Foreground = Brushes.White, Margin = new Thickness(0, 6, 0, 0) });

@@ -26,8 +26,9 @@ namespace HandyTool.Helper
             {
                 var dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
                 Directory.CreateDirectory(dir);
-                var file = Path.Combine(dir, DateTime.Now.ToString("yyyy-MM-dd") + ".log");
-                File.AppendAllText(file, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} [{level}] {message}{Environment.NewLine}");
+                var now = DateTime.Now;
+                var file = Path.Combine(dir, now.ToString("yyyy-MM-dd") + ".log");
+                File.AppendAllText(file, $"{now:yyyy-MM-dd HH:mm:ss} [{level}] {message}{Environment.NewLine}");
             }
         }
     }
