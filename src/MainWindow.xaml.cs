@@ -254,7 +254,12 @@ namespace HandyTool
                 // Toggled by hand because the menu item is not marked checkable.
                 var currentIsChecked = !menuItem.IsChecked;
                 menuItem.IsChecked = currentIsChecked;
-                RunWhenPcStart(currentIsChecked);
+                // A failed change keeps the old check and the saved setting.
+                if (!RunWhenPcStart(currentIsChecked))
+                {
+                    menuItem.IsChecked = !currentIsChecked;
+                    return;
+                }
 
                 var vm = ServiceLocator.Current.GetInstance<MainViewModel>();
                 vm.AppSetting.IsRunPcStarted = currentIsChecked;
@@ -264,7 +269,7 @@ namespace HandyTool
             }
         }
 
-        private void RunWhenPcStart(bool isStarted)
+        private bool RunWhenPcStart(bool isStarted)
         {
             try
             {
@@ -275,7 +280,7 @@ namespace HandyTool
                     // An existing shortcut is left as is, so its target is not refreshed.
                     if (File.Exists(shortcutPath))
                     {
-                        return;
+                        return true;
                     }
 
                     // WScript.Shell COM object is used through dynamic to create the .lnk file.
@@ -301,8 +306,9 @@ namespace HandyTool
                 var tips = $"设置启动项异常 => {ex.Message}{ex.StackTrace}";
                 LogHelper.Error(tips);
                 NotificationHelper.Show("异常提示", tips, Notifications.Wpf.NotificationType.Error);
+                return false;
             }
-
+            return true;
         }
         #endregion
     }

@@ -36,7 +36,7 @@ namespace HandyTool.ViewModel
 
         }
 
-        private AppSetting _appSetting;
+        private AppSetting _appSetting = new AppSetting();
         public AppSetting AppSetting
         {
             get => _appSetting;
@@ -71,8 +71,19 @@ namespace HandyTool.ViewModel
                 }
                 else
                 {
-                    var jsonData = JsonHelper.ReadFile(AppListDataPath);
-                    AppList = JsonConvert.DeserializeObject<ObservableCollection<QuickAppMeta>>(jsonData);
+                    // A malformed app list is reported here and leaves AppList empty, so the
+                    // settings below still load.
+                    try
+                    {
+                        var jsonData = JsonHelper.ReadFile(AppListDataPath);
+                        AppList = JsonConvert.DeserializeObject<ObservableCollection<QuickAppMeta>>(jsonData);
+                    }
+                    catch (Exception ex)
+                    {
+                        var content = $"AppList Init Exception => {ex.Message}{ex.StackTrace}";
+                        LogHelper.Error(content);
+                        NotificationHelper.Show("异常提示", $"{content}", Notifications.Wpf.NotificationType.Error);
+                    }
                 }
 
                 AppSettingPath = dir + @"\setting.json";
@@ -90,7 +101,7 @@ namespace HandyTool.ViewModel
                     IsTopmost = AppSetting.IsTopmost;
                 }
 
-                // Shares the try with loading, so any load failure skips the update check.
+                // Shares the try with loading the settings, so a failure there skips the update check.
                 AutoUpdater.Start("https://updates.example/update.xml");
             }
             catch (Exception ex)

@@ -95,7 +95,7 @@ namespace HandyTool.ViewModel
             }
         }
         /// <summary>
-        /// The picked file may be a shortcut or any other file. Null means its target is missing.
+        /// The picked file may be a shortcut or any other file. Null means its target is missing or could not be read.
         /// New items go to the top, and they are not checked against entries already in UseAppList.
         /// </summary>
         private void OnAddAppItem()
@@ -308,7 +308,9 @@ namespace HandyTool.ViewModel
                     {
                         return null;
                     }              
-                    Image sourceImage = System.Drawing.Icon.ExtractAssociatedIcon(shortcut.TargetPath).ToBitmap();
+                    Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(shortcut.TargetPath);
+                    Image sourceImage = icon.ToBitmap();
+                    icon.Dispose();
                     string iconSavePath = iconsPath + "//" + quickAppMeta.AppName + ".png";
                     // Icons are cached by AppName, so an existing PNG is reused rather than
                     // extracted again.
@@ -317,10 +319,11 @@ namespace HandyTool.ViewModel
                         Bitmap bitmap = new Bitmap(sourceImage);
                         Graphics graphics = Graphics.FromImage(bitmap);
                         graphics.DrawImage(sourceImage, 0, 0, sourceImage.Width, sourceImage.Height);
-                        sourceImage.Dispose();
+                        graphics.Dispose();
                         bitmap.Save(iconSavePath, System.Drawing.Imaging.ImageFormat.Png);
                         bitmap.Dispose();
                     }
+                    sourceImage.Dispose();
                     quickAppMeta.AppImage = iconSavePath;
                 }
                 else
@@ -332,17 +335,20 @@ namespace HandyTool.ViewModel
                     quickAppMeta.AppPath = Path.GetFullPath(appPath);
                     quickAppMeta.Arguments = "";
                     quickAppMeta.AppDir = Path.GetDirectoryName(appPath);
-                    Image sourceImage = System.Drawing.Icon.ExtractAssociatedIcon(appPath).ToBitmap();
+                    Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(appPath);
+                    Image sourceImage = icon.ToBitmap();
+                    icon.Dispose();
                     string iconSavePath = iconsPath + "//" + quickAppMeta.AppName + ".png";
                     if (!File.Exists(iconSavePath))
                     {
                         Bitmap bitmap = new Bitmap(sourceImage);
                         Graphics graphics = Graphics.FromImage(bitmap);
                         graphics.DrawImage(sourceImage, 0, 0, sourceImage.Width, sourceImage.Height);
-                        sourceImage.Dispose();
+                        graphics.Dispose();
                         bitmap.Save(iconSavePath, System.Drawing.Imaging.ImageFormat.Png);
                         bitmap.Dispose();
                     }
+                    sourceImage.Dispose();
                     quickAppMeta.AppImage = iconSavePath;
                 }                
             }
@@ -351,6 +357,7 @@ namespace HandyTool.ViewModel
                 string errorInfo = "GetAppMetaBylnkPath Exception => " + ex.Message + ex.StackTrace;
                 LogHelper.Error(errorInfo);
                 NotificationHelper.Show("异常提示", errorInfo, NotificationType.Error);
+                return null;
             }            
             return quickAppMeta;
         }
