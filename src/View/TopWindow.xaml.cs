@@ -23,11 +23,11 @@ namespace HandyTool.View
         /// </summary>
         private void Window_MouseEnter(object sender, MouseEventArgs e)
         {
-            var userForm = MainWindow.This;
+            var mainWindow = MainWindow.This;
             this.Hide();
-            userForm.Left = this.Left;
-            userForm.Top = this.Top+2;
-            userForm.Show();
+            mainWindow.Left = this.Left;
+            mainWindow.Top = this.Top+2;
+            mainWindow.Show();
         }
     }
 }
