@@ -47,7 +47,7 @@ namespace HandyTool.View
             }
         }
 
-        private void BtnEixt_Click(object sender, RoutedEventArgs e)
+        private void BtnExit_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }
