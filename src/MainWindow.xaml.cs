@@ -276,7 +276,7 @@ namespace HandyTool
                 if (isStarted)
                 {
                     var shortcutPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup),
-                        $"HandyTool.lnk");//开机自动运行快捷方式
+                        "HandyTool.lnk");//开机自动运行快捷方式
                     // An existing shortcut is left as is, so its target is not refreshed.
                     if (File.Exists(shortcutPath))
                     {
@@ -294,7 +294,7 @@ namespace HandyTool
                 else
                 {
                     var shortcutPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup),
-                        $"HandyTool.lnk");
+                        "HandyTool.lnk");
                     if (File.Exists(shortcutPath))
                     {
                         File.Delete(shortcutPath);

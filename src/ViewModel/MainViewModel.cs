@@ -82,7 +82,7 @@ namespace HandyTool.ViewModel
                     {
                         var content = $"AppList Init Exception => {ex.Message}{ex.StackTrace}";
                         LogHelper.Error(content);
-                        NotificationHelper.Show("异常提示", $"{content}", Notifications.Wpf.NotificationType.Error);
+                        NotificationHelper.Show("异常提示", content, Notifications.Wpf.NotificationType.Error);
                     }
                 }
 
@@ -108,7 +108,7 @@ namespace HandyTool.ViewModel
             {
                 var content = $"Main Init Exception => {ex.Message}{ex.StackTrace}";
                 LogHelper.Error(content);
-                NotificationHelper.Show("异常提示", $"{content}", Notifications.Wpf.NotificationType.Error);
+                NotificationHelper.Show("异常提示", content, Notifications.Wpf.NotificationType.Error);
             }
         }
 
@@ -151,14 +151,14 @@ namespace HandyTool.ViewModel
                 }
                 else
                 {
-                    Process.Start(appMeta.AppPath ?? "");
+                    Process.Start(appMeta.AppPath);
                 }
             }
             catch (Exception ex)
             {
                 var content = $"StartApp Exception => {ex.Message}{ex.StackTrace}";
                 LogHelper.Error(content);
-                NotificationHelper.Show("异常提示", $"{content}", Notifications.Wpf.NotificationType.Error);
+                NotificationHelper.Show("异常提示", content, Notifications.Wpf.NotificationType.Error);
             }
         }
     }
