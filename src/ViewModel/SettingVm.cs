@@ -55,11 +55,11 @@ namespace HandyTool.ViewModel
             set => Set(() => this.UseAppList, ref _useAppList, value);
         }
 
-        private bool isShowMaskLayout;
+        private bool _isShowMaskLayout;
         public bool IsShowMaskLayout
         {
-            get => isShowMaskLayout;
-            set => Set(() => this.IsShowMaskLayout, ref isShowMaskLayout, value);
+            get => _isShowMaskLayout;
+            set => Set(() => this.IsShowMaskLayout, ref _isShowMaskLayout, value);
         }
 
         private string _selectedMenu;
