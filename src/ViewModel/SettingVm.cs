@@ -209,7 +209,7 @@ namespace HandyTool.ViewModel
                     // does not stop the scan.
                     foreach (string appLnkPath in appLnkPaths)
                     {
-                        Model.QuickAppMeta appMeta = GetAppMetaBylnkPath(appLnkPath);
+                        QuickAppMeta appMeta = GetAppMetaBylnkPath(appLnkPath);
                         if (appMeta != null)
                         {
                             System.Windows.Application.Current.Dispatcher.Invoke(() =>
@@ -280,9 +280,9 @@ namespace HandyTool.ViewModel
         /// </summary>
         /// <param name="appPath"></param>
         /// <returns></returns>
-        public Model.QuickAppMeta GetAppMetaBylnkPath(string appPath)
+        public QuickAppMeta GetAppMetaBylnkPath(string appPath)
         {
-            Model.QuickAppMeta quickAppMeta = new Model.QuickAppMeta();
+            QuickAppMeta quickAppMeta = new QuickAppMeta();
             quickAppMeta.AppName = Path.GetFileNameWithoutExtension(appPath);
             try
             {    
