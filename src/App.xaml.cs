@@ -17,9 +17,9 @@ namespace HandyTool
         protected override void OnStartup(StartupEventArgs e)
         {
             // Named mutex keeps one copy per session; the first process owns it until exit, a
-            // second sees result false.
-            _instanceMutex = new Mutex(true, "HandyTool", out var result);
-            if (!result)
+            // second sees createdNew false.
+            _instanceMutex = new Mutex(true, "HandyTool", out var createdNew);
+            if (!createdNew)
             {
                 MessageBox.Show("程序已启动!");
                 // Cleared so OnExit does not release a mutex this process never owned, which would
